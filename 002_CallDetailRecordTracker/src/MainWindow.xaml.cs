@@ -71,7 +71,7 @@ namespace CallDetailRecordTracker
 		private bool _running;
 		private bool _nextPressed;
 		private bool _canceled;
-		private TimeFilterOptions _timeFilter = TimeFilterOptions.None;
+		private TimeFilterOptions _timeFilter = TimeFilterOptions.All;
 		private Controller _controller;
 		private CallQuality _qualityFilter;
 		private CallFilterOptions _callFilterOrigin;
@@ -1382,7 +1382,7 @@ namespace CallDetailRecordTracker
 
 		private ObservableCollection<CDRWrapper> FilterTime()
 		{
-			if (_timeFilter == TimeFilterOptions.None)
+			if (_timeFilter == TimeFilterOptions.All)
 				return _oldCDRData ?? CDRData;
 			var oldData = _oldCDRData ?? CDRData;
 			var result = new ObservableCollection<CDRWrapper>();

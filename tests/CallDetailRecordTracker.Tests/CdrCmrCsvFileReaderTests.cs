@@ -45,7 +45,7 @@ namespace CallDetailRecordTracker.Tests
         {
             var reader = new CdrCmrCsvFileReader();
             Assert.Equal(0, reader.LoadCsvFile("cdr_x", TestData.Cdr((1, 10)), 0, 0, Window, Guid.Empty).Table.Rows.Count);
-            Assert.Equal(0, reader.LoadCsvFile("cdr_x", "", 0, 1, Window, Guid.Empty).Table.Columns.Count);
+            Assert.Empty(reader.LoadCsvFile("cdr_x", "", 0, 1, Window, Guid.Empty).Table.Columns);
             Assert.Throws<ArgumentNullException>(() => reader.LoadCsvFile("cdr_x", null, 0, 1, Window, Guid.Empty));
         }
     }

@@ -14,9 +14,6 @@ using System.Windows.Input;
 using Path=System.IO.Path;
 using Microsoft.Win32;
 
-using CallDetailRecordTracker.Util;
-using CallDetailRecordTracker.Types;
-using CallDetailRecordTracker.Resources;
 using ValteMex.FreeTools.Logging;
 
 
