@@ -397,6 +397,7 @@ namespace CallDetailRecordTracker
 
 			HwndSource source = PresentationSource.FromDependencyObject(this) as HwndSource;
 			source.AddHook(this.WndProc);
+			this.DisableMaximizeButton();
 
 			if (Settings.SoftwareGraphicsOverride)
 			{
