@@ -9,6 +9,7 @@ password=Tracker-test-1
 id "$user" >/dev/null 2>&1 || useradd -m -s /bin/bash "$user"
 echo "$user:$password" | chpasswd
 home=$(getent passwd "$user" | cut -d: -f6)
+rm -rf "$home"/calls*
 
 mkdir -p /var/run/vsftpd/empty /run/sshd
 cat > "$work/vsftpd.conf" <<CONF
@@ -24,7 +25,6 @@ pasv_max_port=30100
 seccomp_sandbox=NO
 secure_chroot_dir=/var/run/vsftpd/empty
 pam_service_name=vsftpd
-background=YES
 CONF
 ssh-keygen -q -t ed25519 -N '' -f "$work/host_key"
 cat > "$work/sshd_config" <<CONF
@@ -36,9 +36,10 @@ PasswordAuthentication yes
 UsePAM no
 Subsystem sftp internal-sftp
 CONF
-stop() { pkill -f "vsftpd $work/vsftpd.conf" || true; [ -f "$work/sshd.pid" ] && kill "$(cat "$work/sshd.pid")" || true; rm -rf "$work"; }
+stop() { kill "$ftp_pid" || true; [ -f "$work/sshd.pid" ] && kill "$(cat "$work/sshd.pid")" || true; rm -rf "$work"; }
+vsftpd "$work/vsftpd.conf" &
+ftp_pid=$!
 trap stop EXIT
-vsftpd "$work/vsftpd.conf"
 /usr/sbin/sshd -f "$work/sshd_config"
 
 export CDR_TEST_HOST=127.0.0.1 CDR_TEST_FTP_PORT=2121 CDR_TEST_SFTP_PORT=2222
