@@ -21,8 +21,6 @@ namespace WeOnlyDo.Client
 
     public class DirItem
     {
-        public string Name { get; set; }
-        public DirItemTypes Type { get; set; }
         public DateTime ModificationTime { get; set; }
     }
 
@@ -105,9 +103,7 @@ namespace WeOnlyDo.Client
         public void GetAttributes(string path)
         {
             var modified = _sftp != null ? _sftp.GetLastWriteTimeUtc(path) : DateTime.SpecifyKind(Ftp.GetModifiedTime(path), DateTimeKind.Utc);
-            if (modified == DateTime.MinValue)
-                throw new IOException("No modification time for " + path);
-            AttributesEvent?.Invoke(this, new DirItem { Name = Path.GetFileName(path), Type = DirItemTypes.File, ModificationTime = modified });
+            AttributesEvent?.Invoke(this, new DirItem { ModificationTime = modified });
         }
 
         public void GetFile(Stream stream, string path)
