@@ -788,8 +788,6 @@ namespace CallDetailRecordTracker
 			tbUsername.Text = Settings.Username;
 			tbPassword.Password = Settings.Password;
 			tbFolder.Text = Settings.Folder;
-			cbPassive.IsChecked = Settings.IsPassive;
-			tbPort.Text = Settings.Port;
 
 			if (string.IsNullOrEmpty(Settings.TimeFilter))
 			{
@@ -824,6 +822,9 @@ namespace CallDetailRecordTracker
 					cbProtocol.SelectedIndex = 1;
 				}
 			}
+
+			cbPassive.IsChecked = Settings.IsPassive;
+			tbPort.Text = Settings.Port;
 
 			this.cbLoggingLevel.SelectedItem = (TraceLevel)Settings.LoggingLevel;
 			Logger.UpdateLevel(Settings.LoggingLevel);
@@ -860,8 +861,7 @@ namespace CallDetailRecordTracker
 		private void CancelSettingsChanges()
 		{
 			this.TestConnectionProcess.Visibility = Visibility.Collapsed;
-			this.ClearSettings();
-			this.SaveSettings();
+			this.LoadSettings();
 
 			this._editingSettings = false;
 		}
@@ -951,6 +951,9 @@ namespace CallDetailRecordTracker
 					if (_canceled)
 					{
 						this.TestConnectionProcess.Visibility = Visibility.Collapsed;
+						this.proggressBar.Visibility = Visibility.Collapsed;
+						this.proggressBarSettings.Visibility = Visibility.Collapsed;
+						this.startOptions.Visibility = Visibility.Visible;
 						return;
 					}
 					if (e.Result != null)
@@ -1251,10 +1254,9 @@ namespace CallDetailRecordTracker
 			tbPort.IsEnabled = true;
 			tbUsername.IsEnabled = true;
             cbProtocol.IsEnabled = true;
-			cbPassive.IsEnabled = true;
+			cbPassive.IsEnabled = (ProtocolOptions)((EnumerationExtension.EnumerationMember)cbProtocol.SelectedItem).Value != ProtocolOptions.SFTP;
 			btnCancelSettings.IsEnabled = true;
 			cbTime.IsEnabled = true;
-            cbProtocol_SelectionChanged(null, null);
 		}
 		#endregion
 
@@ -1557,7 +1559,7 @@ namespace CallDetailRecordTracker
 		private void cbProtocol_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			ProtocolOptions opt = (ProtocolOptions) ((EnumerationExtension.EnumerationMember) cbProtocol.SelectedItem).Value;
-			tbPort.Text = opt == ProtocolOptions.FTP ? "21" : "22";
+			tbPort.Text = opt == ProtocolOptions.SFTP ? "22" : opt == ProtocolOptions.FTPimplicit ? "990" : "21";
 		    if (opt == ProtocolOptions.SFTP)
 		    {
 		        cbPassive.IsEnabled = false;
