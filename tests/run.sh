@@ -45,4 +45,5 @@ trap stop EXIT
 export CDR_TEST_HOST=127.0.0.1 CDR_TEST_FTP_PORT=2121 CDR_TEST_SFTP_PORT=2222
 export CDR_TEST_USER="$user" CDR_TEST_PASSWORD="$password" CDR_TEST_HOME="$home"
 dotnet build "$root/CallDetailRecordTracker.sln"
-dotnet test "$root/tests/CallDetailRecordTracker.Tests/CallDetailRecordTracker.Tests.csproj" --no-build
+# A zone west of UTC, so that call times read as UTC where local time is meant fall outside the window.
+TZ=America/New_York dotnet test "$root/tests/CallDetailRecordTracker.Tests/CallDetailRecordTracker.Tests.csproj" --no-build

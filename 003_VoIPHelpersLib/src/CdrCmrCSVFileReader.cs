@@ -267,7 +267,7 @@ namespace VoIPHelpersLib
 
         private static object ConvertDateTime(int time_t)
         {
-            DateTime tmpDateTime = new DateTime(1970, 1, 1).AddSeconds(time_t);
+            DateTime tmpDateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(time_t).ToLocalTime();
             return tmpDateTime;
         }
 
@@ -306,7 +306,7 @@ namespace VoIPHelpersLib
                     {
                         return null;
                     }
-                    return (float)Convert.ToDouble(mosDataDictionary[@"MLQKav"]);
+                    return (float)Convert.ToDouble(mosDataDictionary[@"MLQKav"], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 return null;
 

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Globalization;
+using System.Threading;
 using VoIPHelpersLib;
 using Xunit;
 
@@ -30,12 +32,22 @@ namespace CallDetailRecordTracker.Tests
         [Fact]
         public void CmrFileGivesMosAndPacketLoss()
         {
-            string text = TestData.Cmr((101, "3.5000"), (102, "null"));
-            DataTable table = new CdrCmrCsvFileReader().LoadCsvFile("cmr_C_01_201412012159_5", text, 0, 1, Window, Guid.Empty).Table;
+            string text = TestData.Cmr((101, "4.1000"), (102, "null"));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            DataTable table;
+            try
+            {
+                table = new CdrCmrCsvFileReader().LoadCsvFile("cmr_C_01_201412012159_5", text, 0, 1, Window, Guid.Empty).Table;
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             Assert.Equal("VoipCMRs", table.TableName);
             Assert.Equal(2, table.Rows.Count);
-            Assert.Equal(3.5f, table.Rows[0]["mos"]);
+            Assert.Equal(4.1f, table.Rows[0]["mos"]);
             Assert.Equal(10, table.Rows[0]["packetLoss"]);
             Assert.Equal(DBNull.Value, table.Rows[1]["mos"]);
         }

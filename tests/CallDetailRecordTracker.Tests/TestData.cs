@@ -24,10 +24,10 @@ namespace CallDetailRecordTracker.Tests
                    string.Concat(calls.Select(c => string.Format("2,{0},90,10,\"MLQK=4.0000;MLQKav={1};MLQKmn=3.0000\"\r\n", c.callId, c.mos)));
         }
 
-        /// <summary>Seconds since 1970 of the local time so many minutes ago, as the CSV reader reads them.</summary>
+        /// <summary>Seconds since 1970 in UTC of the time so many minutes ago, as Cisco writes them.</summary>
         private static int Seconds(int minutesAgo)
         {
-            return (int)(DateTime.Now.AddMinutes(-minutesAgo) - new DateTime(1970, 1, 1)).TotalSeconds;
+            return (int)(DateTime.UtcNow.AddMinutes(-minutesAgo) - new DateTime(1970, 1, 1)).TotalSeconds;
         }
 
         public static string Env(string name)
