@@ -27,7 +27,7 @@ namespace VoIPHelpersLib
                 throw new ArgumentNullException(nameof(fileData));
             try
             {
-                byte[] byteString = Encoding.ASCII.GetBytes(fileData);
+                byte[] byteString = Encoding.UTF8.GetBytes(fileData);
                 Stream stream = new MemoryStream(byteString);
 
                 using (CsvReader csv = new CsvReader(new StreamReader(stream), true))

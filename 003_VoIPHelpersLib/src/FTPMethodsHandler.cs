@@ -108,12 +108,12 @@ namespace VoIPHelpersLib
             try
             {
                 Ftp.Disconnect();
-                Ftp.Dispose();
             }
             catch (Exception ex)
             {
                 Logger.Log.Info(ex);
             }
+            Ftp.Dispose();
             Ftp = NewFtpInstance();
 
         }
@@ -241,9 +241,10 @@ namespace VoIPHelpersLib
 
         public bool TestFtpCredentials(string server, string username, string password, string folder,string port,Protocols protocol)
         {
+            FtpDLX ftp = null;
             try
             {
-                var ftp = NewFtpInstance();
+                ftp = NewFtpInstance();
                 ftp.Port = int.Parse(port);
                 ftp.Protocol = protocol;
                 ftp.Connect(server, username, password);
@@ -260,6 +261,11 @@ namespace VoIPHelpersLib
             {
                 Logger.Log.Info(ex);
                 throw;
+            }
+            finally
+            {
+                if (ftp != null)
+                    ftp.Dispose();
             }
         }
         /// <summary>
