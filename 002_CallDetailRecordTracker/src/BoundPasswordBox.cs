@@ -16,13 +16,13 @@ namespace CallDetailRecordTracker
         /// </summary>
         static bool _updating = false;
         /// <summary>
-        /// The default is empty, and the change callback runs only when a different value is set.
+        /// The default is null, so a bound string, the empty one included, runs the change callback.
         /// </summary>
         public static readonly DependencyProperty BoundPasswordProperty = DependencyProperty.RegisterAttached(
                                                                     "BoundPassword",
                                                                     typeof(string),
                                                                     typeof(BoundPasswordBox),
-                                                                    new FrameworkPropertyMetadata(string.Empty, OnBoundPasswordChanged));
+                                                                    new FrameworkPropertyMetadata(null, OnBoundPasswordChanged));
 
         public static string GetBoundPassword(DependencyObject d)
         {

@@ -213,8 +213,11 @@ namespace CallDetailRecordTracker
 
 		protected override void OnClosed(EventArgs e)
 		{
-			Settings.WindowX = (int)Left;
-			Settings.WindowY = (int)Top;
+			if (WindowState != WindowState.Minimized)
+			{
+				Settings.WindowX = (int)Left;
+				Settings.WindowY = (int)Top;
+			}
 			try
 			{
 				Settings.SaveSettings();
@@ -921,6 +924,8 @@ namespace CallDetailRecordTracker
 					this.btnConnection.Content = "Cancel";
 				}
 			}));
+			if (this._canceled)
+				return;
 			var worker = new BackgroundWorker();
 			worker.DoWork += new DoWorkEventHandler(worker_DoWork);
 			worker.RunWorkerCompleted +=
@@ -1045,18 +1050,23 @@ namespace CallDetailRecordTracker
 					port = tbPort.Text;
 					folder = tbFolder.Text;
 				}));
-				e.Result = ftpMethodsHandler.TestFtpCredentials(hostname, username,
+				try
+				{
+					e.Result = ftpMethodsHandler.TestFtpCredentials(hostname, username,
 																	password, folder, port,
 																	protocol.GetProtocolValue());
-
-                try
-                {
-                    ftpMethodsHandler.Dispose();
-                }
-                catch (Exception ex)
-                {
-                    Logger.Log.Error(ex);
-                }
+				}
+				finally
+				{
+					try
+					{
+						ftpMethodsHandler.Dispose();
+					}
+					catch (Exception ex)
+					{
+						Logger.Log.Error(ex);
+					}
+				}
 				
 			}
 			catch (Exception ex)

@@ -379,12 +379,8 @@ namespace CallDetailRecordTracker
         [Description(@"Unsupported Uri Scheme")]
         UnsupportedUriScheme                                        = 0x1100007F, //416
 
-        /// <summary>
-        /// BadExtension has the same top byte, 0x05, as NotFound; only the low byte differs (0x7F
-        /// against 0x01), so only a comparison of the full value separates them.
-        /// </summary>
         [Description(@"Bad Extension")]
-        BadExtension                                                = 0x0500007F, //420
+        BadExtension                                                = 0x1500007F, //420
 
         [Description(@"Extension Required")]
         ExtensionRequired                                           = 0x1600007F, //421

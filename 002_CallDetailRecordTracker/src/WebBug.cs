@@ -50,8 +50,11 @@ namespace CallDetailRecordTracker
                     return true;
                 }
 
-                _hash = CreateUserHash();
-                _urlManifest = _urlManifest.Replace( "userhash=", "userhash=" + _hash );
+                if ( _hash == string.Empty )
+                {
+                    _hash = CreateUserHash();
+                    _urlManifest = _urlManifest.Replace( "userhash=", "userhash=" + _hash );
+                }
 
                 GetManifestFile();
                 return _hasManifest;
@@ -146,7 +149,11 @@ namespace CallDetailRecordTracker
 
                 string shareRequestUri = _shareUrl + countQueryArgs;
 
-                SendWebRequest( shareRequestUri );
+                HttpWebResponse response = SendWebRequest( shareRequestUri );
+                if ( response != null )
+                {
+                    response.Close();
+                }
 
                 _lastShareSync = DateTime.Now;
 
@@ -501,8 +508,9 @@ namespace CallDetailRecordTracker
 
                         if ( ele.HasChildNodes == true )
                         {
-                            foreach ( XmlElement child in ele.ChildNodes )
+                            foreach ( XmlNode node in ele.ChildNodes )
                             {
+                                XmlElement child = node as XmlElement;
                                 if ( child == null )
                                     continue;
 
@@ -613,7 +621,7 @@ namespace CallDetailRecordTracker
                         subject = subject.Replace( " & ", " and " );
                         message = message.Replace( " & ", " and " );
 
-                        action = string.Format( "mailto:?subject={0}&body={1}", subject, message );
+                        action = string.Format( "mailto:?subject={0}&body={1}", Uri.EscapeDataString( subject ), Uri.EscapeDataString( message ) );
 
                     }
                     else

@@ -124,6 +124,8 @@ namespace CallDetailRecordTracker
             {
                 this.DisplayError();
             }
+            if (response != null)
+                response.Close();
         }
 
         private void DisplayError()

@@ -56,7 +56,7 @@ namespace CallDetailRecordTracker.Controls
             }
             set
             {
-                this.SetValue(MinValueProperty, value);
+                this.SetValue(MinValueProperty, (int?)value);
             }
         }
 
@@ -76,7 +76,7 @@ namespace CallDetailRecordTracker.Controls
             }
             set
             {
-                this.SetValue(MaxValueProperty, value);
+                this.SetValue(MaxValueProperty, (int?)value);
             }
         }
 
@@ -125,7 +125,8 @@ namespace CallDetailRecordTracker.Controls
         /// <summary>
         /// Text that does not parse as a double counts as in range here, leaving rejection to
         /// IsNumericText. Each partial entry is checked, so with MaxValue 100, typing "1" after
-        /// "10" gives "101" and is refused. With MinValue 10, a first keystroke of "5" is refused.
+        /// "10" gives "101" and is refused. A partial entry below a MinValue above zero may still
+        /// grow to it, so only values below both MinValue and zero are refused.
         /// </summary>
         private bool IsInRange(string data)
         {
@@ -133,7 +134,7 @@ namespace CallDetailRecordTracker.Controls
             bool result = true; ;
             if (double.TryParse(data, out value))
             {
-                if ((MinValue != null) && (value < MinValue.Value))
+                if ((MinValue != null) && (value < Math.Min(MinValue.Value, 0)))
                 {
                     result = false;
                 }

@@ -105,13 +105,13 @@ namespace CallDetailRecordTracker.Controls
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
+            // The real style is saved first, tip or not, or the tip style would be captured.
+            _oldForeground = Foreground;
+            _oldFontSize = FontSize;
             if (!string.IsNullOrEmpty(_revertibleText))
             {
-                // Puts the tip in the box, saves the real style and then applies the tip style;
-                // the save must come first or the tip style would be captured instead.
+                // Puts the tip in the box and then applies the tip style.
                 InputedText = _revertibleText;
-                _oldForeground = Foreground;
-                _oldFontSize = FontSize;
                 Foreground = _tipForeground;
                 FontSize = _tipFontSize;
             }

@@ -1,5 +1,5 @@
 /*
- * Status of a running task: None 0, Running 1, Warning 2, and Ok fixed at 4, so 3 has no member.
+ * Status of a running task: None 0, Running 1, Warning 2, Ok 3.
  */
 namespace CallDetailRecordTracker.Controls
 {
@@ -8,6 +8,6 @@ namespace CallDetailRecordTracker.Controls
         None ,
         Running,
         Warning,
-        Ok = 4
+        Ok
     }
 }
