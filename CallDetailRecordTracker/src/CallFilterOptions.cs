@@ -12,6 +12,6 @@ namespace CallDetailRecordTracker
         [Description(@"IP Address")]
         IPAddress,
         [Description(@"Phone #")]
-        Pnone
+        Phone
     }
 }

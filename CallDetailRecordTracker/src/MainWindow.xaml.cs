@@ -1430,7 +1430,7 @@ namespace CallDetailRecordTracker
 						: new ObservableCollection<CDRWrapper>(
 							oldData.Where(
 								it => it.DestIP.Equals(this.tbDestination.Text, StringComparison.InvariantCultureIgnoreCase)));
-				case CallFilterOptions.Pnone:
+				case CallFilterOptions.Phone:
 					return isOrigin
 						? new ObservableCollection<CDRWrapper>(
 							oldData.Where(

@@ -28,7 +28,7 @@ namespace CallDetailRecordTracker.Controls
             // Pasting is checked separately because pasted text does not pass through
             // PreviewTextInput.
             txtBox.AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(DataPasting));
-            txtBox.PreviewTextInput += new TextCompositionEventHandler(NumericTextBox_PreviewTextInput);
+            txtBox.PreviewTextInput += new TextCompositionEventHandler(txtBox_PreviewTextInput);
         }
 
         public int Value
@@ -151,7 +151,7 @@ namespace CallDetailRecordTracker.Controls
             ValidateText();
         }
 
-        void NumericTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        void txtBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Handling the preview event stops the character from being inserted.
             e.Handled = !IsTextNumeric(e.Text);
