@@ -258,8 +258,8 @@ namespace CallDetailRecordTracker
 		{
 			if (Settings.RestoreWindowLoc)
 			{
-				Left = (double)Settings.WindowX;
-				Top = (double)Settings.WindowY;
+				Left = Settings.WindowX;
+				Top = Settings.WindowY;
 			}
 			else
 			{
@@ -794,7 +794,7 @@ namespace CallDetailRecordTracker
 
 			if (string.IsNullOrEmpty(Settings.TimeFilter))
 			{
-				cbTime.SelectedIndex = 4;
+				cbTime.SelectedIndex = (int)TimeValues.Last12Hours;
 			}
 			else
 			{
@@ -805,13 +805,13 @@ namespace CallDetailRecordTracker
 				catch (Exception ex)
 				{
 					Logger.Log.Error(ex);
-					cbTime.SelectedIndex = 4;
+					cbTime.SelectedIndex = (int)TimeValues.Last12Hours;
 				}
 			}
 
 			if (string.IsNullOrEmpty(Settings.Protocol))
 			{
-				cbProtocol.SelectedIndex = 1;
+				cbProtocol.SelectedIndex = (int)ProtocolOptions.SFTP;
 			}
 			else
 			{
@@ -822,7 +822,7 @@ namespace CallDetailRecordTracker
 				catch (Exception ex)
 				{
                     Logger.Log.Error(ex);
-					cbProtocol.SelectedIndex = 1;
+					cbProtocol.SelectedIndex = (int)ProtocolOptions.SFTP;
 				}
 			}
 
@@ -876,7 +876,7 @@ namespace CallDetailRecordTracker
 			tbFolder.Text = String.Empty;
 			tbPort.Text = "21";
 			cbPassive.IsChecked = true;
-			cbTime.SelectedIndex = 4;
+			cbTime.SelectedIndex = (int)TimeValues.Last12Hours;
 			tbUsername.Text = String.Empty;
 		}
 		#endregion

@@ -267,8 +267,7 @@ namespace VoIPHelpersLib
 
         private static object ConvertDateTime(int time_t)
         {
-            DateTime tmpDateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(time_t).ToLocalTime();
-            return tmpDateTime;
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(time_t).ToLocalTime();
         }
 
         internal static int CalculatePacketLoss(int numberPacketsReceived, int numberPacketsLost)

@@ -50,7 +50,7 @@ namespace CallDetailRecordTracker.Controls
                 }
                 else
                 {
-                   return (double)toValue.GetValueOrDefault();
+                   return toValue.GetValueOrDefault();
                 }
 
             }
@@ -71,7 +71,7 @@ namespace CallDetailRecordTracker.Controls
                 }
                 else
                 {
-                    return (double)toValue.GetValueOrDefault();
+                    return toValue.GetValueOrDefault();
                 }
             }
             set
@@ -131,7 +131,7 @@ namespace CallDetailRecordTracker.Controls
         private bool IsInRange(string data)
         {
             double value = 0;
-            bool result = true; ;
+            bool result = true;
             if (double.TryParse(data, out value))
             {
                 if ((MinValue != null) && (value < Math.Min(MinValue.Value, 0)))

@@ -11,9 +11,9 @@ namespace CallDetailRecordTracker.Controls
     public class StatusToVisibleConverter : IValueConverter
     {
         /// <summary>
-        /// Convert TaskProccessStatus value to Visibility value.
-        /// value parameter store the TaskProccessStatus value.
-        /// parameter stores the integer value of the target TaskProccessStatus enumeration value.
+        /// Convert TaskProcessStatus value to Visibility value.
+        /// value parameter store the TaskProcessStatus value.
+        /// parameter stores the integer value of the target TaskProcessStatus enumeration value.
         /// </summary>
         public object Convert(object value,  Type targetType,object parameter,  System.Globalization.CultureInfo culture)
         {

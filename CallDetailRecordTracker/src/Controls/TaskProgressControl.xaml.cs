@@ -39,7 +39,7 @@ namespace CallDetailRecordTracker.Controls
                     // Status 0 gives the text the full width. Otherwise the icon width, left
                     // margin and scroll bar width are subtracted. Example: 300 - 16 - 5 - 17 = 262
                     // when ScrollWidth is 17.
-                    tbTaskDestription.Width = ((int) Status == 0)  ? arrangeBounds.Width 
+                    tbTaskDestription.Width = (Status == TaskProcessStatus.None)  ? arrangeBounds.Width 
                         : (arrangeBounds.Width -  LoadingImage.Width - tbTaskDestription.Margin.Left - SystemParameters.ScrollWidth);
                 } 
 

@@ -7,8 +7,6 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Controls;
 
-// reason: custom validation rule for textbox bindings
-
 namespace UserImportTool.Controls.ValidationRules
 {
     public class ValidFileName : ValidationRule
